@@ -254,7 +254,7 @@ public class StageHandler : MonoBehaviour
         swordBarUVs[1] = new Vector2(1, 0);
         swordBarUVs[2] = new Vector2(1, 0.5f);
         swordBarUVs[3] = new Vector2(0, 0.5f);
-        swordChargeUVs[0] = new Vector2(0.5f, 0.5f);
+        swordChargeUVs[0] = new Vector2(0, 0.5f);
         swordChargeUVs[1] = new Vector2(1, 0.5f);
         swordChargeUVs[2] = new Vector2(1, 1f);
         swordChargeUVs[3] = new Vector2(0, 1f);
