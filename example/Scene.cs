@@ -43,6 +43,11 @@ public class Scene
 			{
 				((MeshFilter)component).mesh.vertices = new[] { new Vector3(-0.5f, -0.5f, 0), new Vector3(0.5f, -0.5f, 0), new Vector3(0.5f, 0.5f, 0), new Vector3(-0.5f, 0.5f, 0) };
 			}
+			// What a run shows starts hidden: Init shows the HUD and the current stage.
+			if (component is Renderer || component is TextMesh || component is ParticleEmitter || component is FireworksManager)
+			{
+				gameObject.active = false;
+			}
 			field.SetValue(stage, component);
 		}
 		new GameObject("GameCenterManager").AddComponent<GameCenterManager>();

@@ -34,6 +34,11 @@ public abstract class Fresh
 
 	protected Fresh()
 	{
+		Reset();
+	}
+
+	protected static void Reset()
+	{
 		foreach (KeyValuePair<FieldInfo, object> pair in initial)
 		{
 			pair.Key.SetValue(null, Copy(pair.Value));
