@@ -25,6 +25,13 @@ public class SocialTests : Fresh
 		Engine.RunFrame(1f / 30);
 	}
 
+	private static void PostThreeScores()
+	{
+		SocialGaming.PostScore(500, SocialGaming.HIGHSCORES_LB_ID);
+		SocialGaming.PostScore(40, SocialGaming.RICHEST_LB_ID);
+		SocialGaming.PostScore(9, SocialGaming.KILLERS_LB_ID);
+	}
+
 	[Fact]
 	public void G1_SessionStartsOnEachPlatform()
 	{
@@ -112,17 +119,13 @@ public class SocialTests : Fresh
 	public void G3_ScoresArePostedOnBothPlatforms()
 	{
 		StartGameCenter();
-		SocialGaming.PostScore(500, SocialGaming.HIGHSCORES_LB_ID);
-		SocialGaming.PostScore(40, SocialGaming.RICHEST_LB_ID);
-		SocialGaming.PostScore(9, SocialGaming.KILLERS_LB_ID);
+		PostThreeScores();
 		Assert.Equal(500, GameCenterBinding.scores["highscores"]);
 		Assert.Equal(40, GameCenterBinding.scores["richest_ninjas"]);
 		Assert.Equal(9, GameCenterBinding.scores["top_killers"]);
 
 		StartOpenFeint();
-		SocialGaming.PostScore(500, SocialGaming.HIGHSCORES_LB_ID);
-		SocialGaming.PostScore(40, SocialGaming.RICHEST_LB_ID);
-		SocialGaming.PostScore(9, SocialGaming.KILLERS_LB_ID);
+		PostThreeScores();
 		Assert.Equal(500, OpenFeint.scores["1123307"]);
 		Assert.Equal(40, OpenFeint.scores["1123317"]);
 		Assert.Equal(9, OpenFeint.scores["1123337"]);
