@@ -244,6 +244,13 @@ public class StageTests : Fresh
 		stage.BgParallax01Stage05Renderer.material.mainTextureOffset = new Vector2(0.999f, 0);
 		Engine.RunFrame(1f / 30);
 		Assert.InRange(stage.BgParallax01Stage05Renderer.material.mainTextureOffset.x, 0f, 0.1f);
+		// So does the sphere's angle past -360.
+		Reset();
+		Start();
+		Engine.RunFrame(1f / 30);
+		stage.BgSphereStage01Transform.localEulerAngles = new Vector3(0, -359.5f, 0);
+		Engine.RunFrame(1f / 30);
+		Assert.InRange(stage.BgSphereStage01Transform.localEulerAngles.y, -360f, 0f);
 	}
 
 	[Fact]

@@ -1343,11 +1343,10 @@ public class StageHandler : MonoBehaviour
                 {
 					// This rotates the sphere backdrop at camSpeed * 45 degrees per second.
 					float sphere01Y = BgSphereStage01Transform.localEulerAngles.y - deltaTime * CameraHandler.camSpeed * 45;
-					// The check is on a value derived from localEulerAngles. For an angle at or
-					// below -360, the code computes -360 + value rather than adding 360.
+					// An angle at or below -360 wraps back by adding 360.
 					if (sphere01Y <= -360)
                     {
-						sphere01Y = -360 + sphere01Y;
+						sphere01Y = 360 + sphere01Y;
 					}
 					BgSphereStage01Transform.localEulerAngles = new Vector3(0, sphere01Y, 0);
 				}
