@@ -494,5 +494,10 @@ public class StageTests : Fresh
 		Assert.Equal(StageHandler.STAGE_BAMBOO_FOREST, StageHandler.startStage);
 		Assert.Equal(25000, StageHandler.startBonus);
 		Assert.Equal(25000, PlayerPrefs.GetInt("startingScore", 0));
+		// The first clear, with no bonus yet, gives 5000.
+		StageHandler.currentLevel = 50;
+		StageHandler.startBonus = StageHandler.NONE;
+		stage.SaveStartingLevel();
+		Assert.Equal(5000, StageHandler.startBonus);
 	}
 }

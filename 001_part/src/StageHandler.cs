@@ -1804,7 +1804,7 @@ public class StageHandler : MonoBehaviour
         if (currentLevel == 50 && LoopHandler.needGameClearState)
         {
             startLevel = currentLevel = 1;
-            startBonus = startBonus + 5000;
+            startBonus = (startBonus == NONE ? 0 : startBonus) + 5000;
             if (startBonus > 25000) startBonus = 25000;
             startScore = startBonus;
         }
