@@ -139,12 +139,9 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 		state = CONNECTED;
 		playerIdentifier = GameCenterBinding.playerIdentifier();
 		
-		int highscore = UnityEngine.PlayerPrefs.GetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-highscore")))
-				, 0);
-		int coins = UnityEngine.PlayerPrefs.GetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-coins")))
-				, 0);
-		int kills = UnityEngine.PlayerPrefs.GetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-kills")))
-				, 0);
+		int highscore = UnityEngine.PlayerPrefs.GetInt(playerIdentifier + "-highscore", 0);
+		int coins = UnityEngine.PlayerPrefs.GetInt(playerIdentifier + "-coins", 0);
+		int kills = UnityEngine.PlayerPrefs.GetInt(playerIdentifier + "-kills", 0);
 		
 		if (highscore > 0)
 		{
@@ -189,22 +186,19 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 		{
 			scoreToPost = 0;
 			
-			UnityEngine.PlayerPrefs.SetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-highscore")))
-					, 0);
+			UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-highscore", 0);
 		}
 		else if (leaderBoardId == ((string) (RICHEST_LB_ID)))
 		{
 			coinsToPost = 0;
 			
-			UnityEngine.PlayerPrefs.SetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-coins")))
-					, 0);
+			UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-coins", 0);
 		}
 		else if (leaderBoardId == ((string) (KILLERS_LB_ID)))
 		{
 			killsToPost = 0;
 			
-			UnityEngine.PlayerPrefs.SetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-kills")))
-					, 0);
+			UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-kills", 0);
 		}
 	}
 	
@@ -217,37 +211,31 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 	{
 		if (scoreToPost > 0)
 		{
-			int highscore = UnityEngine.PlayerPrefs.GetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-highscore")))
-					, 0);
+			int highscore = UnityEngine.PlayerPrefs.GetInt(playerIdentifier + "-highscore", 0);
 			
 			if (scoreToPost > highscore)
 			{
-				UnityEngine.PlayerPrefs.SetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-highscore")))
-						, scoreToPost);
+				UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-highscore", scoreToPost);
 			}
 		}
 		
 		if (coinsToPost > 0)
 		{
-			int coins = UnityEngine.PlayerPrefs.GetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-coins")))
-					, 0);
+			int coins = UnityEngine.PlayerPrefs.GetInt(playerIdentifier + "-coins", 0);
 			
 			if (coinsToPost > coins)
 			{
-				UnityEngine.PlayerPrefs.SetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-coins"))), coinsToPost)
-						;
+				UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-coins", coinsToPost);
 			}
 		}
 		
 		if (killsToPost > 0)
 		{
-			int kills = UnityEngine.PlayerPrefs.GetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-kills")))
-					, 0);
+			int kills = UnityEngine.PlayerPrefs.GetInt(playerIdentifier + "-kills", 0);
 			
 			if (killsToPost > kills)
 			{
-				UnityEngine.PlayerPrefs.SetInt(((string) (Boo.Lang.Runtime.RuntimeServices.op_Addition(playerIdentifier, "-kills"))), killsToPost)
-						;
+				UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-kills", killsToPost);
 			}
 		}
 	}
