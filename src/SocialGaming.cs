@@ -75,7 +75,7 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 	{
 		if ((platform != GAME_CENTER) || (state == DISABLED))
 		{
-			UnityEngine.GameObject gameObject = ((UnityEngine.GameObject) (UnityEngine.GameObject.Find("GameCenterManager")));
+			UnityEngine.GameObject gameObject = UnityEngine.GameObject.Find("GameCenterManager");
 			
 			if (gameObject != null)
 			{
@@ -145,17 +145,17 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 		
 		if (highscore > 0)
 		{
-			PostScore(highscore, ((string) (HIGHSCORES_LB_ID)));
+			PostScore(highscore, HIGHSCORES_LB_ID);
 		}
 		
 		if (coins > 0)
 		{
-			PostScore(coins, ((string) (RICHEST_LB_ID)));
+			PostScore(coins, RICHEST_LB_ID);
 		}
 		
 		if (kills > 0)
 		{
-			PostScore(kills, ((string) (KILLERS_LB_ID)));
+			PostScore(kills, KILLERS_LB_ID);
 		}
 	}
 	
@@ -182,19 +182,19 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 	/// </summary>
 	public static void ReportScoreFinished(string leaderBoardId)
 	{
-		if (leaderBoardId == ((string) (HIGHSCORES_LB_ID)))
+		if (leaderBoardId == HIGHSCORES_LB_ID)
 		{
 			scoreToPost = 0;
 			
 			UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-highscore", 0);
 		}
-		else if (leaderBoardId == ((string) (RICHEST_LB_ID)))
+		else if (leaderBoardId == RICHEST_LB_ID)
 		{
 			coinsToPost = 0;
 			
 			UnityEngine.PlayerPrefs.SetInt(playerIdentifier + "-coins", 0);
 		}
-		else if (leaderBoardId == ((string) (KILLERS_LB_ID)))
+		else if (leaderBoardId == KILLERS_LB_ID)
 		{
 			killsToPost = 0;
 			
@@ -275,8 +275,7 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 		}
 		else if ((platform == OPEN_FEINT) && (!openFeint.IsInitialized()))
 		{
-			openFeint.Init("Zantetsuken", "YOUR_OPENFEINT_PRODUCT_KEY", "YOUR_OPENFEINT_PRODUCT_SECRET", "YOUR_OPENFEINT_APP_ID", OpenFeintFacade.SCREEN_LANDSCAPE
-					);
+			openFeint.Init("Zantetsuken", "YOUR_OPENFEINT_PRODUCT_KEY", "YOUR_OPENFEINT_PRODUCT_SECRET", "YOUR_OPENFEINT_APP_ID", OpenFeintFacade.SCREEN_LANDSCAPE);
 			
 			if (state != CONNECTED)
 			{
@@ -380,32 +379,32 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 		{
 			// The pending value is set before reporting, so that ReportScoreFailed can save it. An
 			// ID that matches none of the three boards is still reported but never saved.
-			if (leaderboardID == ((string) (HIGHSCORES_LB_ID)))
+			if (leaderboardID == HIGHSCORES_LB_ID)
 			{
 				scoreToPost = score;
 			}
-			else if (leaderboardID == ((string) (RICHEST_LB_ID)))
+			else if (leaderboardID == RICHEST_LB_ID)
 			{
 				coinsToPost = score;
 			}
-			else if (leaderboardID == ((string) (KILLERS_LB_ID)))
+			else if (leaderboardID == KILLERS_LB_ID)
 			{
 				killsToPost = score;
 			}
 			
-			GameCenterBinding.reportScore(((long) (score)), leaderboardID);
+			GameCenterBinding.reportScore(score, leaderboardID);
 		}
 		else if ((platform == OPEN_FEINT) && (openFeint.IsUserLoggedIn()))
 		{
-			if (leaderboardID == ((string) (HIGHSCORES_LB_ID)))
+			if (leaderboardID == HIGHSCORES_LB_ID)
 			{
 				openFeint.SubmitScore("1123307", score);
 			}
-			else if (leaderboardID == ((string) (RICHEST_LB_ID)))
+			else if (leaderboardID == RICHEST_LB_ID)
 			{
 				openFeint.SubmitScore("1123317", score);
 			}
-			else if (leaderboardID == ((string) (KILLERS_LB_ID)))
+			else if (leaderboardID == KILLERS_LB_ID)
 			{
 				openFeint.SubmitScore("1123337", score);
 			}
