@@ -325,9 +325,9 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 		// Returns false when disabled or when no platform is set.
 		return state == DISABLED
 			? false
-			: ((state != DISABLED) && (platform == GAME_CENTER)
+			: (platform == GAME_CENTER
 			? GameCenterBinding.isPlayerAuthenticated()
-			: ((state != DISABLED) && (platform == OPEN_FEINT) ? openFeint.IsUserLoggedIn() : false));
+			: (platform == OPEN_FEINT ? openFeint.IsUserLoggedIn() : false));
 	}
 	
 	public static void ClearSocialGamingData()
@@ -409,9 +409,5 @@ public class SocialGaming : UnityEngine.MonoBehaviour
 				openFeint.SubmitScore("1123337", score);
 			}
 		}
-	}
-	
-	public virtual void Main()
-	{
 	}
 }
