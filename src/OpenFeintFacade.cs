@@ -45,23 +45,20 @@ public class OpenFeintFacade : IDisposable
 	
 	public bool IsUserLoggedIn()
 	{
-        bool has = false;
-        has = cls_OpenFeint.CallStatic<bool>("isUserLoggedIn");
-		// A pending Java exception is cleared so it does not carry into the next JNI call. has is
-		// returned in both cases.
+        bool loggedIn = cls_OpenFeint.CallStatic<bool>("isUserLoggedIn");
+		// A pending Java exception is cleared so it does not carry into the next JNI call. loggedIn
+		// is returned in both cases.
 		if (AndroidJNI.ExceptionOccurred() != IntPtr.Zero)
 		{
 			AndroidJNI.ExceptionClear();
-			return has;
+			return loggedIn;
 		}
-        return has;
+        return loggedIn;
 	}
 	
 	public string GetUserUniqueID()
 	{
-        string returnvalue = string.Empty;
-        returnvalue = cls_OpenFeintFacade.CallStatic<string>("getUserUniqueID");
-        return returnvalue;
+        return cls_OpenFeintFacade.CallStatic<string>("getUserUniqueID");
 	}
 	
 	public void OpenDashboard()
