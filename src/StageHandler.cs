@@ -1024,12 +1024,11 @@ public class StageHandler : MonoBehaviour
 						BgStaticStage02Renderer.gameObject.active = true;
 						BgPlaneStage02Renderer.gameObject.active = true;
 						Color tmpColor;
-						float tmpAlpha = 0f;
 						tmpColor = BgStaticStage02Renderer.material.color;
-						tmpColor.a = tmpAlpha;
+						tmpColor.a = 0f;
 						BgStaticStage02Renderer.material.color = tmpColor;
 						tmpColor = BgPlaneStage02Renderer.material.color;
-						tmpColor.a = tmpAlpha;
+						tmpColor.a = 0f;
 						BgPlaneStage02Renderer.material.color = tmpColor;
 						BgPlaneStage02Renderer.material.mainTextureScale = new Vector2(2, 2);
 					}
@@ -1497,9 +1496,8 @@ public class StageHandler : MonoBehaviour
 				// by PlayerHandler.
 				if (PlayerHandler.swordCharge != PlayerHandler.lastSwordCharge)
                 {
-					float newSwordScaleX = newSwordCharge;
 					Vector3 newSwordChargeScale = swordChargeTransform.localScale;
-					newSwordChargeScale.x = newSwordScaleX;
+					newSwordChargeScale.x = newSwordCharge;
 					swordChargeTransform.localScale = newSwordChargeScale;
 				}
 				// Change the sword bar color
@@ -1517,9 +1515,8 @@ public class StageHandler : MonoBehaviour
 				}
 				if (PlayerHandler.tigerCharge != PlayerHandler.lastTigerCharge)
                 {
-					float newSwordScaleX = newSwordCharge;
 					Vector3 newSwordChargeScale = swordChargeTransform.localScale;
-					newSwordChargeScale.x = newSwordScaleX;
+					newSwordChargeScale.x = newSwordCharge;
 					swordChargeTransform.localScale = newSwordChargeScale;
 				}
 				// Change the sword bar color
