@@ -6,7 +6,7 @@ using UnityEngine;
 public class StageHandler : MonoBehaviour
 {
 	// ENUM
-	[System.NonSerialized]
+	[NonSerialized]
 	public static int INITING;
 	private float levelUpTimer;
 	private float envLvUpTimer = -1f;
@@ -70,7 +70,7 @@ public class StageHandler : MonoBehaviour
 	[NonSerialized]
 	public static int BONUS_SOUL = 19;
 	[NonSerialized]
-	public static UnityEngine.Renderer swordBarChargeRenderer;
+	public static Renderer swordBarChargeRenderer;
 	public Renderer swordBarRenderer;
 	public Renderer swordChargeRenderer;
 	public Transform swordChargeTransform;
@@ -132,7 +132,7 @@ public class StageHandler : MonoBehaviour
 	[NonSerialized]
 	public static float FIRST_PLATFORM_DEALLOC_TTL = 10f;
 	[NonSerialized]
-	public static UnityEngine.Transform slicerTransform;
+	public static Transform slicerTransform;
 	public Transform fingerSlicerTransform;
 	public LevelConfigurator lvConfigScript;
 	public CameraHandler cameraScript;
@@ -649,7 +649,7 @@ public class StageHandler : MonoBehaviour
         // Forces unused textures out right away, so memory for two stages is held only during a
         // fade.
         Resources.UnloadUnusedAssets();
-		System.GC.Collect();
+		GC.Collect();
 	}
 
 	public void Init(bool full)
