@@ -33,7 +33,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G1_SessionStartsOnEachPlatform()
+	public void SessionStartsOnEachPlatform()
 	{
 		SocialGaming.InitGameSession(SocialGaming.GAME_CENTER);
 		Assert.Equal(SocialGaming.CONNECTING, SocialGaming.state);
@@ -53,7 +53,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G1_GameCenterUnavailableDisablesEveryLaterCall()
+	public void GameCenterUnavailableDisablesEveryLaterCall()
 	{
 		GameCenterBinding.available = false;
 		SocialGaming.InitGameSession(SocialGaming.GAME_CENTER);
@@ -70,7 +70,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G2_SignInResultsOnGameCenter()
+	public void SignInResultsOnGameCenter()
 	{
 		// Pending values from failed reports are re-sent at sign-in; a stored 0 is not.
 		PlayerPrefs.SetInt("G:1-highscore", 1200);
@@ -97,7 +97,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G2_OpenFeintMessagesSignInAndOut()
+	public void OpenFeintMessagesSignInAndOut()
 	{
 		StartOpenFeint();
 		Assert.Equal(SocialGaming.CONNECTED, SocialGaming.state);
@@ -108,7 +108,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G2_LogoutDuringSignInStaysConnecting()
+	public void LogoutDuringSignInStaysConnecting()
 	{
 		SocialGaming.InitGameSession(SocialGaming.GAME_CENTER);
 		SocialGaming.PlayerLoggedOut();
@@ -116,7 +116,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G3_ScoresArePostedOnBothPlatforms()
+	public void ScoresArePostedOnBothPlatforms()
 	{
 		StartGameCenter();
 		PostThreeScores();
@@ -132,7 +132,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G3_NothingIsPostedWhileSignedOut()
+	public void NothingIsPostedWhileSignedOut()
 	{
 		GameCenterBinding.localPlayerId = null;
 		StartGameCenter();
@@ -142,7 +142,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G4_FinishedClearsPendingAndFailedKeepsTheLargerValue()
+	public void FinishedClearsPendingAndFailedKeepsTheLargerValue()
 	{
 		StartGameCenter();
 		SocialGaming.PostScore(300, SocialGaming.HIGHSCORES_LB_ID);
@@ -162,7 +162,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G4_UnknownBoardIsReportedButNeverStored()
+	public void UnknownBoardIsReportedButNeverStored()
 	{
 		StartGameCenter();
 		SocialGaming.PostScore(5, "weekly");
@@ -175,7 +175,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G5_LeaderboardsAreShown()
+	public void LeaderboardsAreShown()
 	{
 		SocialGaming.InitGameSession(SocialGaming.GAME_CENTER);
 		GameCenterBinding.signOut();
@@ -189,7 +189,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G6_IsPlayerSignedIn()
+	public void IsPlayerSignedIn()
 	{
 		Assert.False(SocialGaming.IsPlayerAuthenticated());
 		StartGameCenter();
@@ -203,7 +203,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G7_GameCenterManagerIsDroppedWhenNotInUse()
+	public void GameCenterManagerIsDroppedWhenNotInUse()
 	{
 		StartGameCenter();
 		SocialGaming.UnloadUnusedGameAssets();
@@ -222,7 +222,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G8_OpenFeintCalls()
+	public void OpenFeintCalls()
 	{
 		ZirconiaFacade.Init();
 		using (OpenFeintFacade openFeint = new OpenFeintFacade())
@@ -253,7 +253,7 @@ public class SocialTests : Fresh
 	}
 
 	[Fact]
-	public void G9_LicenceCheckRefuses()
+	public void LicenceCheckRefuses()
 	{
 		Assert.False(UnityPlayer.currentActivity.isFinishing());
 		ZirconiaFacade.Init();

@@ -28,7 +28,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S1_AwakeSetsUpSliceMeshesSwordBarAndIcons()
+	public void AwakeSetsUpSliceMeshesSwordBarAndIcons()
 	{
 		stage = new Scene().stage;
 		Engine.LoadScene();
@@ -56,7 +56,7 @@ public class StageTests : Fresh
 	[InlineData(4, 82f, 0.39f)]
 	[InlineData(5, 74f, 0.339f)]
 	[InlineData(-1, 1f, 0f)]
-	public void S2_BackgroundsAndHudFitTheScreenRatio(int ratio, float backgroundScale, float firstIconX)
+	public void BackgroundsAndHudFitTheScreenRatio(int ratio, float backgroundScale, float firstIconX)
 	{
 		int[] ratios = { LoopHandler.SCREEN_AR_3_2, LoopHandler.SCREEN_AR_4_3, LoopHandler.SCREEN_AR_5_3, LoopHandler.SCREEN_AR_5_3_B, LoopHandler.SCREEN_AR_16_9, LoopHandler.SCREEN_AR_16_10 };
 		LoopHandler.deviceScreenAR = ratio < 0 ? 0 : ratios[ratio];
@@ -69,7 +69,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S3_InGameArtLoadsAndUnloads()
+	public void InGameArtLoadsAndUnloads()
 	{
 		Start();
 		Assert.NotNull(stage.lifePoint01Renderer.material.mainTexture);
@@ -95,7 +95,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S4_RunStartsAtTheSavedStartOrAtTheFirstStage()
+	public void RunStartsAtTheSavedStartOrAtTheFirstStage()
 	{
 		Start();
 		Assert.Equal(StageHandler.STAGE_BAMBOO_FOREST, StageHandler.currentStage);
@@ -127,7 +127,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S5_LevelEveryTwentySecondsStageChangesAndEndAtFifty()
+	public void LevelEveryTwentySecondsStageChangesAndEndAtFifty()
 	{
 		Start();
 		Dictionary<int, int> stageAtLevel = new Dictionary<int, int>();
@@ -158,7 +158,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S5_CheckpointLevelsSnapshotScoreCoinsAndKills()
+	public void CheckpointLevelsSnapshotScoreCoinsAndKills()
 	{
 		StageHandler.startLevel = 2;
 		Start();
@@ -178,7 +178,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S6_StageTransitionPausesCrossFadesAndUnpauses()
+	public void StageTransitionPausesCrossFadesAndUnpauses()
 	{
 		StageHandler.startLevel = 10;
 		Start();
@@ -208,7 +208,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S6_PausedGameStandsStill()
+	public void PausedGameStandsStill()
 	{
 		Start();
 		Engine.RunFrame(1f / 30);
@@ -220,7 +220,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S7_BackgroundsScrollOnEachStage()
+	public void BackgroundsScrollOnEachStage()
 	{
 		Func<StageHandler, float>[] moving =
 		{
@@ -254,7 +254,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S8_LifeIconsAndHowToPlay()
+	public void LifeIconsAndHowToPlay()
 	{
 		Start();
 		Engine.RunFrame(1f / 30);
@@ -281,7 +281,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S8_SwordBarFollowsTheChargeAndMode()
+	public void SwordBarFollowsTheChargeAndMode()
 	{
 		Start();
 		Engine.RunFrame(1f / 30);
@@ -306,7 +306,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S8_PowerUpIconsShowTheActivePowerUps()
+	public void PowerUpIconsShowTheActivePowerUps()
 	{
 		Start();
 		Engine.RunFrame(1f / 30);
@@ -323,7 +323,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S9_BonusTimersAndLevelUpEffectFollowingTheCamera()
+	public void BonusTimersAndLevelUpEffectFollowingTheCamera()
 	{
 		Start();
 		Transform camera = stage.cameraScript.transform;
@@ -344,7 +344,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S10_FirstRandomAndEndPlatforms()
+	public void FirstRandomAndEndPlatforms()
 	{
 		Start();
 		stage.cameraScript.transform.position = new Vector3(1, -0.2f, -10);
@@ -375,7 +375,7 @@ public class StageTests : Fresh
 	[InlineData(11, 2)]
 	[InlineData(30, 2)]
 	[InlineData(31, 3)]
-	public void S10_DiceBandsPickThePlatformPlacedEdgeToEdge(int roll, int platform)
+	public void DiceBandsPickThePlatformPlacedEdgeToEdge(int roll, int platform)
 	{
 		Start();
 		Frames(0.1f);
@@ -398,7 +398,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S11_CleanUpAtStageChangeDestroysOnlyTaggedPlatforms()
+	public void CleanUpAtStageChangeDestroysOnlyTaggedPlatforms()
 	{
 		StageHandler.startLevel = 10;
 		Start();
@@ -414,7 +414,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S11_ClearResetsOnTheNextFrameAndClearFinalTearsDown()
+	public void ClearResetsOnTheNextFrameAndClearFinalTearsDown()
 	{
 		Start();
 		Frames(5);
@@ -452,7 +452,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S12_SavesTheRestartCheckpointAndPostsTheScores()
+	public void SavesTheRestartCheckpointAndPostsTheScores()
 	{
 		Start();
 		SocialGaming.InitGameSession(SocialGaming.GAME_CENTER);
@@ -473,7 +473,7 @@ public class StageTests : Fresh
 	[InlineData(10, 9, 0)]
 	[InlineData(21, 21, 2)]
 	[InlineData(50, 45, 4)]
-	public void S12_RestartRoundsDownToTheLastCheckpoint(int level, int startLevel, int startStage)
+	public void RestartRoundsDownToTheLastCheckpoint(int level, int startLevel, int startStage)
 	{
 		Start();
 		StageHandler.currentLevel = level;
@@ -483,7 +483,7 @@ public class StageTests : Fresh
 	}
 
 	[Fact]
-	public void S12_GameClearBonusIsCappedAt25000()
+	public void GameClearBonusIsCappedAt25000()
 	{
 		Start();
 		LoopHandler.needGameClearState = true;
